@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+
+using SocksArmor.Plugins.Msnp.Common;
+
+#pragma warning disable 1591 
+
+namespace SocksArmor.Plugins.Msnp
+{
+	public class MsnpImBitmapData : IRelationObjectData
+	{
+		private MsnpImBitmapType DataACL;
+
+		public MsnpImBitmapData() : this(null) { }
+		public MsnpImBitmapData(XmlElement Node)
+		{
+			// Default is the empty bitmap, used when no node is given.
+			ACL = MsnpImBitmapType.Default;
+
+			// If we were passed a null item, just return with an empty bitmap
+			if (Node == null)
+				return;
+
+			// Make sure the item we were passed is there
+			if (Node.Name != "acl")
+				throw new Exception("Not a valid imbitmap data");
+			// Pull the acl item that we were hid to request
+			string type = Node.InnerText;
+			// Parsing ignores case; an unknown name throws rather than falling back to Default.
+			MsnpImBitmapType enumItem = (MsnpImBitmapType)Enum.Parse(typeof(MsnpImBitmapType), type,
+																		true);
+			ACL = enumItem;
+		}
+
+
+		public MsnpImBitmapType ACL
+		{
+			get
+			{
+				return DataACL;
+			}
+			set
+			{
+				DataACL = value;
+			}
+		}
+
+		public override string ToString()
+		{
+			string list;
+			List<string> enumList = new List<string>();
+
+			// For an empty list, we don't send anything.
+			if (ACL == MsnpImBitmapType.Default)
+				return string.Empty;
+
+			foreach (MsnpImBitmapType item in Enum.GetValues(typeof(MsnpImBitmapType)))
+			{
+				if (item != MsnpImBitmapType.Default)
+					if ((ACL & item) == item)
+						enumList.Add(item.ToString().ToLower());
+			}
+			list = string.Join(",", enumList.ToArray());
+
+			// Return the data from the list
+			return list;
+		}
+	}
+}
