@@ -1,0 +1,153 @@
+using System;
+using System.Linq;
+using System.Xml;
+using SocksArmor;
+using SocksArmor.Plugins.Msnp;
+using SocksArmor.Plugins.Msnp.Common;
+using Xunit;
+
+namespace SocksArmor.Tests
+{
+	public class RelationTests
+	{
+		private static MsnpRelation NewRelation(string contact, RelationActionType action)
+		{
+			MsnpRelation relation = new MsnpRelation();
+			relation.ContactName = contact;
+			relation.Action = action;
+			relation.Direction = RelationDirectionType.Incoming;
+			return relation;
+		}
+
+		[Fact]
+		public void RelationCollectionFollowsTheAppliance()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				MsnpPerson alice = (MsnpPerson)msnp.Root["alice"];
+				MsnpRelation kept = alice.Relations[0];
+
+				alice.Relations.Add(NewRelation("bob", RelationActionType.Deny));
+				alice.Relations.Add(NewRelation("alice", RelationActionType.Pass));
+				msnp.Root["alice"].ToString();
+				Assert.Equal(3, alice.Relations.Count);
+				MsnpRelation added = alice.Relations[1];
+				Assert.Equal(new[] { "2", "bob" }, new[] { added.Name, added.ContactName });
+				Assert.Equal(new object[] { 1, RelationActionType.Deny, RelationDirectionType.Incoming, false },
+					new object[] { added.Index, added.Action, added.Direction, added.Disabled });
+
+				alice.Relations.MoveRelationTo(2, 0);
+				msnp.Root["alice"].ToString();
+				Assert.Equal(2, added.Index);
+				alice.Relations.Remove(added);
+				msnp.Root["alice"].ToString();
+				Assert.Equal(new[] { "3", "1" }, alice.Relations.Select(r => r.Name));
+				Assert.Same(kept, alice.Relations[1]);
+				Assert.Equal(1, kept.Index);
+
+				alice.Relations.Remove(0);
+				msnp.Root["alice"].ToString();
+				Assert.Same(kept, Assert.Single(alice.Relations));
+
+				msnp.Root["bob"].Name = "robert";
+				alice.Name = "alicia";
+				Assert.Equal(new[] { "robert", "alicia" }, new[] { kept.ContactName, kept.ContainerName });
+				kept.Disabled = true;
+				Assert.True(((MsnpPerson)msnp.Root["alicia"]).Relations[0].Disabled);
+			}
+		}
+
+		[Fact]
+		public void PlacedRelationEditsReachTheAppliance()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				MsnpPerson alice = (MsnpPerson)msnp.Root["alice"];
+				alice.Relations.Add(NewRelation("bob", RelationActionType.Pass));
+				msnp.Root["alice"].ToString();
+				MsnpRelation relation = alice.Relations[0];
+
+				relation.Action = RelationActionType.Deny;
+				relation.Direction = RelationDirectionType.Outgoing;
+				relation.ContactName = "alice";
+				relation.RemoveRelationObject("voice-and-webcam");
+				relation.AddRelationObject("nudge-only");
+				MsnpImBitmap fresh = new MsnpImBitmap("file-transfer");
+				relation.AddRelationObject(fresh);
+				relation.Index = 1;
+				msnp.Root["alice"].ToString();
+
+				Assert.Same(relation, alice.Relations[1]);
+				Assert.Equal(new object[] { RelationActionType.Deny, RelationDirectionType.Outgoing, "alice", 2 },
+					new object[] { relation.Action, relation.Direction, relation.ContactName, relation.Count });
+				Assert.IsType<MsnpImBitmap>(relation[0]);
+				Assert.Same(fresh, relation[1]);
+
+				relation.RemoveRelationObject(fresh);
+				msnp.Root["alice"].ToString();
+				Assert.Equal(1, relation.Count);
+
+				Assert.Throws<InvalidOperationException>(() => new MsnpRelation("alice").Index = 0);
+			}
+		}
+
+		[Fact]
+		public void ImBitmapLoadsItsEntries()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				MsnpImBitmap bitmap = (MsnpImBitmap)msnp.Root["voice-and-webcam"];
+
+				Assert.Equal(2, bitmap.Count);
+				object[] entries = bitmap.Cast<object>().ToArray();
+				MsnpImBitmapData data = (MsnpImBitmapData)entries[0];
+				Assert.Equal(MsnpImBitmapType.Voice | MsnpImBitmapType.Webcam, data.ACL);
+				Assert.Equal("voice,webcam", data.ToString());
+				MsnpImBitmap nudge = (MsnpImBitmap)bitmap[1];
+				Assert.Same(nudge, entries[1]);
+				Assert.Equal(MsnpImBitmapType.Nudge, ((MsnpImBitmapData)nudge[0]).ACL);
+
+				// Indirect entries are resolved by name on every access.
+				nudge.Name = "nudges";
+				Assert.Same(nudge, bitmap[1]);
+			}
+		}
+
+		[Fact]
+		public void ImBitmapDataParsesAndRefuses()
+		{
+			XmlDocument document = new XmlDocument();
+			XmlElement acl = document.CreateElement("acl");
+			acl.InnerText = "FileTransfer, netmeeting";
+			Assert.Equal("filetransfer,netmeeting", new MsnpImBitmapData(acl).ToString());
+			Assert.Equal("", new MsnpImBitmapData().ToString());
+
+			Assert.ThrowsAny<Exception>(() => new MsnpImBitmapData(document.CreateElement("entry")));
+			acl.InnerText = "teleport";
+			Assert.Throws<ArgumentException>(() => new MsnpImBitmapData(acl));
+		}
+
+		[Fact]
+		public void ThreadsListTheLiveConnections()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				DateTime before = DateTime.Now.AddSeconds(-2);
+				appliance.Connect();
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+
+				MsnpThreadData[] threads = msnp.Threads;
+
+				Assert.Equal(2, threads.Length);
+				Assert.All(threads, t => Assert.Equal(new[] { "admin" }, t.Handles));
+				Assert.All(threads, t => Assert.InRange(t.Creation, before, DateTime.Now.AddSeconds(2)));
+				Assert.Equal(new[] { true, false }, threads.Select(t => t.IsMaster));
+				Assert.Equal("2", threads[1].Statistics["requests"]);
+				Assert.Equal("msnp", threads[1].PluginName);
+			}
+		}
+	}
+}
