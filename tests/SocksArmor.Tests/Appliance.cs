@@ -33,6 +33,17 @@ namespace SocksArmor.Tests
 			return remote;
 		}
 
+		public static string Repository
+		{
+			get
+			{
+				string directory = AppDomain.CurrentDomain.BaseDirectory;
+				while(!File.Exists(Path.Combine(directory, "SocksArmor.slnx")))
+					directory = Path.GetDirectoryName(directory);
+				return directory;
+			}
+		}
+
 		public static MsnpPlugin Msnp(RemoteServer remote)
 		{
 			return remote.Plugins["msnp"].Interface as MsnpPlugin;

@@ -32,7 +32,7 @@ namespace SocksArmor.Tests
 
 		public ServicesConfTests()
 		{
-			string stubs = Path.Combine(RepositoryRoot(), "stubs");
+			string stubs = Path.Combine(Appliance.Repository, "stubs");
 			string install = Path.Combine(myWork, "TrevioEvent2Mail");
 			Directory.CreateDirectory(install);
 			foreach(string file in Directory.GetFiles(Path.Combine(stubs, "TrevioEvent2Mail")))
@@ -48,14 +48,6 @@ namespace SocksArmor.Tests
 		private string ConfigFile
 		{
 			get { return Path.Combine(myWork, "TrevioEvent2Mail", "TrevioEvent2MailService.exe.config"); }
-		}
-
-		private static string RepositoryRoot()
-		{
-			string directory = AppDomain.CurrentDomain.BaseDirectory;
-			while(!File.Exists(Path.Combine(directory, "SocksArmor.slnx")))
-				directory = Path.GetDirectoryName(directory);
-			return directory;
 		}
 
 		private static void SetKey(string folder, string lang)

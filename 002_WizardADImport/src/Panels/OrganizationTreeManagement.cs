@@ -486,7 +486,7 @@ namespace WizardADImport.Panels
                     // The container of a unit is the path up to its last '/'. For a path whose
                     // only slash is the leading one, the container is the root "/". For example
                     // "/Sales" maps to "/", and "/Sales/East" maps to "/Sales".
-                    MsnpNode brother = (MsnpNode)msnp.Root[msnpNode.Name.IndexOf('/') == 0 ? "/"
+                    MsnpNode brother = (MsnpNode)msnp.Root[msnpNode.Name.LastIndexOf('/') == 0 ? "/"
                                                                 : msnpNode.Name.Substring(0, msnpNode.Name.LastIndexOf('/'))];
                     // Tree nodes are only colored Removed here. The timer tick removes them later,
                     // so the operator sees what was deleted.
