@@ -72,7 +72,12 @@ namespace SocksArmor.Plugins.Msnp
 		/// </summary>
 		internal XmlElement Request(string command)
 		{
-			XmlElement reply = myServer.Request("msnp " + command);
+			return Send("msnp " + command);
+		}
+
+		private XmlElement Send(string line)
+		{
+			XmlElement reply = myServer.Request(line);
 			foreach(XmlElement renamed in reply.SelectNodes("renamed"))
 				NotifyObjectRename(renamed.GetAttribute("old"), renamed.GetAttribute("new"));
 			return reply;
@@ -93,7 +98,7 @@ namespace SocksArmor.Plugins.Msnp
 		private void OnServerRequest(object sender, ServerRequestArgs e)
 		{
 			// The objects prefix the namespace themselves.
-			e.Response = new ServerResponse(Request(e.Request.Substring("msnp ".Length)));
+			e.Response = new ServerResponse(Send(e.Request));
 		}
 
 		private void OnObjectRequest(object sender, ObjectRequestArgs e)

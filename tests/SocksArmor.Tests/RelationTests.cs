@@ -131,6 +131,30 @@ namespace SocksArmor.Tests
 		}
 
 		[Fact]
+		public void ExamplePrintsWhatTheApplianceHolds()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				System.IO.StringWriter output = new System.IO.StringWriter();
+				System.IO.TextWriter console = Console.Out;
+				Console.SetOut(output);
+				try
+				{
+					MsnpExample.Program.Main(new[] { "127.0.0.1", appliance.Server.Port.ToString(), "admin", "admin" });
+				}
+				finally
+				{
+					Console.SetOut(console);
+				}
+
+				string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+				Assert.Contains("  #1 uid 2: Pass Both bob", lines);
+				Assert.Equal(2, lines.Count(line => line == "      voice,webcam"));
+				Assert.Contains("  1: admin since", output.ToString());
+			}
+		}
+
+		[Fact]
 		public void ThreadsListTheLiveConnections()
 		{
 			using(Appliance appliance = new Appliance())
