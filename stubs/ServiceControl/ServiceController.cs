@@ -15,8 +15,6 @@ namespace System.ServiceProcess
 	public enum ServiceControllerStatus
 	{
 		Stopped = 1,
-		StartPending = 2,
-		StopPending = 3,
 		Running = 4
 	}
 
