@@ -213,10 +213,8 @@ namespace ApplianceStandIn
 						reply.Append(Serialize(person).OuterXml);
 					return reply.ToString();
 				case "get/2":
-					foreach(XmlElement variable in myStore.DocumentElement.SelectNodes("variable"))
-						if(variable.GetAttribute("name") == words[1])
-							return variable.OuterXml;
-					return "";
+					XmlElement held = Variable(words[1]);
+					return held != null ? held.OuterXml : "";
 				case "threads/1":
 					foreach(Session live in mySessions)
 						if(live.User != null)
@@ -230,10 +228,7 @@ namespace ApplianceStandIn
 			{
 				string value = line.Substring(line.IndexOf(words[1], 3) + words[1].Length);
 				value = value.StartsWith(" ") ? value.Substring(1) : value;
-				XmlElement variable = null;
-				foreach(XmlElement held in myStore.DocumentElement.SelectNodes("variable"))
-					if(held.GetAttribute("name") == words[1])
-						variable = held;
+				XmlElement variable = Variable(words[1]);
 				if(variable == null)
 				{
 					variable = myStore.CreateElement("variable");
@@ -450,6 +445,14 @@ namespace ApplianceStandIn
 			return null;
 		}
 
+		private XmlElement Variable(string name)
+		{
+			foreach(XmlElement variable in myStore.DocumentElement.SelectNodes("variable"))
+				if(variable.GetAttribute("name") == name)
+					return variable;
+			return null;
+		}
+
 		private XmlElement Find(string name)
 		{
 			XmlElement element = FindOrNull(name);
@@ -499,7 +502,8 @@ namespace ApplianceStandIn
 			if(node.GetAttribute("path") == "/" || IsUnder(parent, node))
 				throw new RequestError("cannot move a node under itself");
 			string path = (parent.GetAttribute("path") == "/" ? "/" : parent.GetAttribute("path") + "/") + identifier;
-			if(FindOrNull(path) != null && FindOrNull(path) != node)
+			XmlElement existing = FindOrNull(path);
+			if(existing != null && existing != node)
 				throw new RequestError(path + " exists");
 			parent.AppendChild(node);
 			node.SetAttribute("identifier", identifier);
