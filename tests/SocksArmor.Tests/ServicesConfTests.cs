@@ -119,12 +119,26 @@ namespace SocksArmor.Tests
 			Start();
 			Assert.Equal(Resource("strErrorMsg6"), Assert.Single(myGui.Messages));
 			Assert.False(Get<TextBox>("txtEMServer").Enabled);
+			AssertServiceButtonsDisabled();
+			myForm.Dispose();
+
+			SetKey(myWork, "pt-BR");
+			File.WriteAllText(Path.Combine(myWork, "services.xml"), "<services />");
+			Start();
+			AssertServiceButtonsDisabled();
+			Click("btnStartEventToMail");
+			Assert.Empty(myGui.Messages.Skip(1));
 			myForm.Dispose();
 
 			SetKey(Path.Combine(myWork, "missing"), "pt-BR");
 			Start();
 			Assert.Equal(Resource("strMsgConnection4"), Get<Label>("lblMsg").Text);
 			Assert.False(Get<Button>("btnEMLoadSettings").Enabled);
+		}
+
+		private void AssertServiceButtonsDisabled()
+		{
+			Assert.False(Get<Button>("btnStartEventToMail").Enabled || Get<Button>("btnStoptEventToMail").Enabled || Get<Button>("btnApply").Enabled);
 		}
 
 		[Fact]
