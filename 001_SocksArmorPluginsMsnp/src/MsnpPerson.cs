@@ -28,6 +28,21 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		#region Properties
+		/// <summary>
+		/// Renamed while unattached, the person's relations follow the new name; attached, the
+		/// plugin's rename notice renames them.
+		/// </summary>
+		public override string Name
+		{
+			get { return base.Name; }
+			set
+			{
+				if(!IsAttached)
+					myRelations.NotifyObjectRename(base.Name, value);
+				base.Name = value;
+			}
+		}
+
 		public override MsnpObjectTypes MsnpType
 		{
 			get { return MsnpObjectTypes.Person; }

@@ -42,6 +42,15 @@ namespace ApplianceStandIn
 		{
 			myDataFile = dataFile;
 			myStore.Load(dataFile);
+			// The last relation uid given out is kept in the store, so that no uid is given twice,
+			// after a restart either; a store without it starts from the highest uid it holds.
+			if(myStore.DocumentElement.GetAttribute("last-uid") == "")
+			{
+				int uid = 0;
+				foreach(XmlElement held in myStore.SelectNodes("//relation"))
+					uid = Math.Max(uid, Int32.Parse(held.GetAttribute("uid")));
+				myStore.DocumentElement.SetAttribute("last-uid", uid.ToString());
+			}
 			myListener = new TcpListener(IPAddress.Loopback, port);
 		}
 
@@ -291,8 +300,10 @@ namespace ApplianceStandIn
 						break;
 					if(target.Name == "node")
 					{
-						string path = words[2].StartsWith("/") ? words[2] : ParentPath(words[1]) + (ParentPath(words[1]) == "/" ? "" : "/") + words[2];
-						return MoveNode(target, Find(ParentPath(path)), path.Substring(path.LastIndexOf('/') + 1), reply);
+						// A node's name is its full path.
+						if(!words[2].StartsWith("/"))
+							throw new RequestError("not a node path: " + words[2]);
+						return MoveNode(target, Find(ParentPath(words[2])), words[2].Substring(words[2].LastIndexOf('/') + 1), reply);
 					}
 					if(FindOrNull(words[2]) != null)
 						throw new RequestError(words[2] + " exists");
@@ -343,10 +354,10 @@ namespace ApplianceStandIn
 					target = Find(words[1]);
 					XmlElement moved = Relation(target, words[2]);
 					XmlElement list = (XmlElement)moved.ParentNode;
-					list.RemoveChild(moved);
 					int index = Int32.Parse(words[3]);
-					if(index < 0 || index > list.ChildNodes.Count)
+					if(index < 0 || index >= list.ChildNodes.Count)
 						throw new RequestError("no position " + words[3]);
+					list.RemoveChild(moved);
 					list.InsertBefore(moved, index < list.ChildNodes.Count ? list.ChildNodes[index] : null);
 					return target;
 				case "modify":
@@ -384,13 +395,12 @@ namespace ApplianceStandIn
 		private XmlElement AddRelation(XmlElement person, List<string> words)
 		{
 			Find(words[1]);
-			int uid = 0;
-			foreach(XmlElement held in myStore.SelectNodes("//relation"))
-				uid = Math.Max(uid, Int32.Parse(held.GetAttribute("uid")));
+			int uid = Int32.Parse(myStore.DocumentElement.GetAttribute("last-uid")) + 1;
+			myStore.DocumentElement.SetAttribute("last-uid", uid.ToString());
 			if(person["relations"] == null)
 				person.InsertBefore(myStore.CreateElement("relations"), person.FirstChild);
 			XmlElement relation = myStore.CreateElement("relation");
-			relation.SetAttribute("uid", (uid + 1).ToString());
+			relation.SetAttribute("uid", uid.ToString());
 			relation.SetAttribute("object", words[1]);
 			relation.SetAttribute("action", "none");
 			relation.SetAttribute("direction", "both");

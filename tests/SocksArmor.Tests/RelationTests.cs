@@ -94,6 +94,81 @@ namespace SocksArmor.Tests
 		}
 
 		[Fact]
+		public void RelationUidsAreNeverGivenTwice()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				RemoteServer remote = appliance.Connect();
+				MsnpPerson alice = (MsnpPerson)Appliance.Msnp(remote).Root["alice"];
+				alice.Relations.Remove(0);
+				alice.Relations.Add(NewRelation("bob", RelationActionType.Deny));
+				Appliance.Msnp(remote).Root["alice"].ToString();
+				MsnpRelation added = Assert.Single(alice.Relations);
+				Assert.Equal("2", added.Name);
+				added.Disabled = true;
+				remote.Blackboard.Commit();
+
+				appliance.Server.Stop();
+				appliance.Start();
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				alice = (MsnpPerson)msnp.Root["alice"];
+				alice.Relations.Remove(0);
+				alice.Relations.Add(NewRelation("bob", RelationActionType.Pass));
+				Assert.Equal("3", Assert.Single(((MsnpPerson)msnp.Root["alice"]).Relations).Name);
+			}
+		}
+
+		[Fact]
+		public void ARefusedMoveKeepsTheRelations()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				MsnpPerson alice = (MsnpPerson)msnp.Root["alice"];
+				alice.Relations.Add(NewRelation("bob", RelationActionType.Deny));
+				msnp.Root["alice"].ToString();
+
+				Assert.Throws<RemoteServerException>(() => alice.Relations.MoveRelationTo(0, 2));
+				Assert.Throws<RemoteServerException>(() => alice.Relations[1].Index = 9);
+				msnp.Root["alice"].ToString();
+				Assert.Equal(new[] { "1", "2" }, alice.Relations.Select(r => r.Name));
+				alice.Relations.MoveRelationTo(0, 1);
+				msnp.Root["alice"].ToString();
+				Assert.Equal(new[] { "2", "1" }, alice.Relations.Select(r => r.Name));
+			}
+		}
+
+		[Fact]
+		public void APersonRenamedBeforeItIsAddedKeepsItsRelations()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				MsnpPerson dave = new MsnpPerson("dave", "dave@example.test");
+				dave.Name = "david";
+				msnp.Objects.Add(dave);
+
+				dave.Relations.Add(NewRelation("alice", RelationActionType.Pass));
+				Assert.Equal("alice", Assert.Single(((MsnpPerson)msnp.Root["david"]).Relations).ContactName);
+			}
+		}
+
+		[Fact]
+		public void ANodeNameIsItsFullPath()
+		{
+			using(Appliance appliance = new Appliance())
+			{
+				MsnpPlugin msnp = Appliance.Msnp(appliance.Connect());
+				((MsnpNode)msnp.Root["/Sales"]).Add(new MsnpNode("/Sales/East"));
+				MsnpNode east = (MsnpNode)msnp.Root["/Sales/East"];
+				Assert.Throws<RemoteServerException>(() => east.Name = "West");
+				Assert.Equal("/Sales/East", east.Name);
+				east.Name = "/Sales/West";
+				Assert.Same(east, msnp.Root["/Sales/West"]);
+			}
+		}
+
+		[Fact]
 		public void ImBitmapLoadsItsEntries()
 		{
 			using(Appliance appliance = new Appliance())
