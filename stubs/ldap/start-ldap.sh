@@ -21,7 +21,7 @@ suffix "dc=example,dc=test"
 rootdn "cn=admin,dc=example,dc=test"
 rootpw secret
 directory $dir/db
-access to * by * read
+access to * by users read by anonymous auth
 CONF
 slapadd -f "$dir/slapd.conf" -l "$here/sample.ldif"
 slapd -f "$dir/slapd.conf" -h "ldap://127.0.0.1:$port/"

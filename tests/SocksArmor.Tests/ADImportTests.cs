@@ -135,7 +135,6 @@ namespace SocksArmor.Tests
 		public void ConnectionTestReportsEachSideAndGuardsNext()
 		{
 			Start();
-			Type("txtAdPassword", "wrong");
 			Type("txtSaPassword", "admin");
 			Press(myConnection, "btnTestConnection");
 			Assert.Equal("Active Directory: No " + Environment.NewLine + "SOCKSArmor: Yes ", myGui.Messages.Last());
@@ -175,6 +174,8 @@ namespace SocksArmor.Tests
 			TreeNode bill = Find(AD, "bill_jones_example_test");
 			Assert.Equal(new[] { "Bill Jones", "bill.jones@example.test", "user_disable" }, new[] { bill.Text, bill.ToolTipText, bill.ImageKey });
 			Assert.Equal("user_enable", Find(AD, "ann_smith_example_test").ImageKey);
+			System.Drawing.Bitmap closed = (System.Drawing.Bitmap)Get<ImageList>(myTree, "ilTree").Images["folder_close"];
+			Assert.All(Enumerable.Range(0, 256), i => Assert.Equal(0, closed.GetPixel(i % 16, i / 16).A));
 
 			TreeNode sales = Find(SA, "/Sales");
 			Assert.Equal("Sales", sales.Text);
@@ -211,6 +212,12 @@ namespace SocksArmor.Tests
 			Press(myTree, "btnAdtoSa");
 			Assert.Single(Find(SA, "/Sales").Nodes.Cast<TreeNode>(), n => n.Text == "East");
 			Assert.Empty(((MsnpNode)Msnp.Root["/Sales/East"]).GetUsers());
+
+			// So is Sales under the root.
+			SA.SelectedNode = SA.Nodes[0];
+			Find(AD, "Sales").Checked = true;
+			Press(myTree, "btnAdtoSa");
+			Assert.Single(SA.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == "Sales");
 		}
 
 		private static System.Drawing.Color Color(object page, string name)
@@ -218,10 +225,19 @@ namespace SocksArmor.Tests
 			return Gui.Field<System.Drawing.Color>(page, name);
 		}
 
+		/// <summary>
+		/// Drags the node over the target as the mouse does, one DragOver after another, and drops
+		/// it there when the tree allows it.
+		/// </summary>
 		private void Drop(TreeNode drop, TreeNode target)
 		{
-			SA.SelectedNode = target;
-			Gui.Call(myTree, "tvSA_DragDrop", SA, new DragEventArgs(new DataObject("System.Windows.Forms.TreeNode", drop), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+			target.EnsureVisible();
+			System.Drawing.Point over = SA.PointToScreen(new System.Drawing.Point(target.Bounds.X + 1, target.Bounds.Y + 1));
+			DragEventArgs e = new DragEventArgs(new DataObject("System.Windows.Forms.TreeNode", drop), 0, over.X, over.Y, DragDropEffects.Move, DragDropEffects.None);
+			Gui.Call(myTree, "tvSA_DragOver", SA, e);
+			Gui.Call(myTree, "tvSA_DragOver", SA, e);
+			if(e.Effect == DragDropEffects.Move)
+				Gui.Call(myTree, "tvSA_DragDrop", SA, e);
 		}
 
 		[Fact]
@@ -229,6 +245,7 @@ namespace SocksArmor.Tests
 		{
 			OpenTree();
 			TreeNode root = SA.Nodes[0];
+			Drop(Find(SA, "/Sales"), Find(SA, "alice"));
 			Drop(Find(AD, "Human_Resources"), root);
 			Settle();
 			TreeNode hr = Find(SA, "Human_Resources");
@@ -245,11 +262,13 @@ namespace SocksArmor.Tests
 			// Refused: onto itself, onto a descendant, a person already there, onto a pending node.
 			Drop(hr, hr);
 			Drop(hr, Find(SA, "/Sales"));
+			Assert.Equal("/Human_Resources", hr.Tag);
 			Drop(Find(AD, "carla_diaz_example_test"), hr);
-			hr.BackColor = Color(myTree, "Added");
+			root.BackColor = Color(myTree, "Added");
 			Drop(Find(SA, "alice"), root);
 			Assert.Equal(2, ((MsnpNode)Msnp.Root["/Human_Resources"]).GetUsers().Length);
 			Assert.Equal(new[] { "/Human_Resources" }, Msnp.Root.GetNodes().Select(n => n.Name));
+			Assert.Empty(myGui.Messages);
 		}
 
 		[Fact]
@@ -338,6 +357,8 @@ namespace SocksArmor.Tests
 			Press(myWizard, "btnNext");
 			Assert.True(server.IsConnected);
 			Assert.Single(SA.Nodes.Find("/Support", true));
+			Assert.Equal(2, AD.Nodes[0].Nodes.Count);
+			Assert.Empty(myGui.Messages);
 
 			Press(myWizard, "btnNext");
 			Assert.False(server.IsConnected);

@@ -37,12 +37,24 @@ namespace NorlalorUtils.Utils
 
         /// <summary>
         /// The root entry of the domain, for example LDAP://server/DC=example,DC=test for the
-        /// domain example.test.
+        /// domain example.test. An entry its caller closed does not bind again under Mono, so one
+        /// that no longer reads the directory is replaced by a new one.
         /// </summary>
         public DirectoryEntry ActiveDirectory
         {
             get
             {
+                if (entry != null)
+                {
+                    try
+                    {
+                        entry.RefreshCache();
+                    }
+                    catch
+                    {
+                        entry = null;
+                    }
+                }
                 if (entry == null)
                     entry = new DirectoryEntry(protocol + "://" + server + "/DC=" + domain.Replace(".", ",DC="),
                                                user, password, AuthenticationTypes.None);

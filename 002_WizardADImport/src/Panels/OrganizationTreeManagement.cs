@@ -553,14 +553,14 @@ namespace WizardADImport.Panels
                     //Evita copiar elementos iguais para o mesmo cliente
                     if (tgtNode.ToolTipText == "")
                     {
-                        // A duplicate is detected by looking up the parent's Name plus "/" plus
-                        // the new Name among the direct children. When a duplicate is found, its
-                        // whole subtree is skipped too, because copied gates the recursion below.
-                        if (this.GetTargetNode(tgtNode, tgtNode.Name + "/" + newNode.Name, false) != null)
+                        // A duplicate is detected by looking up the parent's path joined to the new
+                        // Name among the direct children. When a duplicate is found, its whole
+                        // subtree is skipped too, because copied gates the recursion below.
+                        if (this.GetTargetNode(tgtNode, (tgtNode.Name == "/" ? tgtNode.Name : tgtNode.Name + "/") + newNode.Name, false) != null)
                             copied = false;
                     }
                     else
-                        if (this.GetTargetNode(tgtNode.Parent, tgtNode.Parent.Name + "/" + newNode.Name, false) != null)
+                        if (this.GetTargetNode(tgtNode.Parent, (tgtNode.Parent.Name == "/" ? tgtNode.Parent.Name : tgtNode.Parent.Name + "/") + newNode.Name, false) != null)
                             copied = false;
                     if (copied)
                     {
@@ -796,20 +796,18 @@ namespace WizardADImport.Panels
                 Point targetPoint = tv.PointToClient(new Point(e.X, e.Y));
                 TreeNode target = tv.GetNodeAt(targetPoint);
                 if (tv.SelectedNode != target)
-                {
                     tv.SelectedNode = target;
-                    TreeNode drop = (TreeNode)e.Data.GetData(NodeObjectName);
-                    // The walk goes up the ancestors of the hovered node, so a node cannot be
-                    // dropped onto one of its own descendants.
-                    while (target != null)
+                TreeNode drop = (TreeNode)e.Data.GetData(NodeObjectName);
+                // The walk goes up the ancestors of the hovered node on every DragOver, so a node
+                // cannot be dropped onto one of its own descendants.
+                while (target != null)
+                {
+                    if (target == drop)
                     {
-                        if (target == drop)
-                        {
-                            e.Effect = DragDropEffects.None;
-                            return;
-                        }
-                        target = target.Parent;
+                        e.Effect = DragDropEffects.None;
+                        return;
                     }
+                    target = target.Parent;
                 }
                 e.Effect = DragDropEffects.Move;
             }
