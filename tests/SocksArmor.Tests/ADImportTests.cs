@@ -205,13 +205,23 @@ namespace SocksArmor.Tests
 			Settle();
 			Assert.Equal(SA.BackColor, hr.BackColor);
 
-			// East stands under /Sales already, so it is skipped with its users.
+			// Imported again, the unit and the user copied in this session stand once.
+			Press(myTree, "btnAdtoSa");
+			Assert.Single(SA.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == "Human Resources");
+			Assert.Single(SA.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == "Ann Smith");
+
+			// East stands under /Sales already, so it is skipped with its users; Bill Jones joins
+			// Sales once, however often he is imported.
 			SA.SelectedNode = Find(SA, "/Sales");
 			Find(AD, "Human_Resources").Checked = false;
 			Find(AD, "East").Checked = true;
+			Find(AD, "bill_jones_example_test").Checked = true;
+			Press(myTree, "btnAdtoSa");
 			Press(myTree, "btnAdtoSa");
 			Assert.Single(Find(SA, "/Sales").Nodes.Cast<TreeNode>(), n => n.Text == "East");
+			Assert.Single(Find(SA, "/Sales").Nodes.Cast<TreeNode>(), n => n.Text == "Bill Jones");
 			Assert.Empty(((MsnpNode)Msnp.Root["/Sales/East"]).GetUsers());
+			Assert.Single(((MsnpNode)Msnp.Root["/Sales"]).GetUsers(), p => p.Name == "bill_jones_example_test");
 
 			// So is Sales under the root.
 			SA.SelectedNode = SA.Nodes[0];

@@ -551,16 +551,12 @@ namespace WizardADImport.Panels
                 if (newNode.Checked && newNode.Tag.ToString() != "/")
                 {
                     //Evita copiar elementos iguais para o mesmo cliente
-                    if (tgtNode.ToolTipText == "")
-                    {
-                        // A duplicate is detected by looking up the parent's path joined to the new
-                        // Name among the direct children. When a duplicate is found, its whole
-                        // subtree is skipped too, because copied gates the recursion below.
-                        if (this.GetTargetNode(tgtNode, (tgtNode.Name == "/" ? tgtNode.Name : tgtNode.Name + "/") + newNode.Name, false) != null)
-                            copied = false;
-                    }
-                    else
-                        if (this.GetTargetNode(tgtNode.Parent, (tgtNode.Parent.Name == "/" ? tgtNode.Parent.Name : tgtNode.Parent.Name + "/") + newNode.Name, false) != null)
+                    // A duplicate is a direct child of the target unit whose Tag already holds the
+                    // path the copy would get. When a duplicate is found, its whole subtree is
+                    // skipped too, because copied gates the recursion below.
+                    TreeNode unit = tgtNode.ToolTipText == "" ? tgtNode : tgtNode.Parent;
+                    foreach (TreeNode child in unit.Nodes)
+                        if (child.Tag.ToString() == (unit.Tag.ToString() == "/" ? "/" : unit.Tag + "/") + newNode.Name)
                             copied = false;
                     if (copied)
                     {
