@@ -187,9 +187,15 @@ namespace SocksArmor.Tests
 		public void ImportCopiesCheckedUnitsAndUsersUnderTheSelectedNode()
 		{
 			((MsnpNode)Msnp.Root["/Sales"]).Add(new MsnpNode("/Sales/East"));
+			// Bill Jones stands at the appliance's root before the tree loads.
+			MsnpPlugin setup = Msnp;
+			MsnpPerson bill = new MsnpPerson("bill_jones_example_test", "bill.jones@example.test");
+			setup.Objects.Add(bill);
+			setup.Root.Add(bill);
 			OpenTree();
 			Find(AD, "Human_Resources").Checked = true;
 			Find(AD, "ann_smith_example_test").Checked = true;
+			Find(AD, "bill_jones_example_test").Checked = true;
 			SA.SelectedNode = SA.Nodes[0];
 
 			Press(myTree, "btnAdtoSa");
@@ -205,10 +211,13 @@ namespace SocksArmor.Tests
 			Settle();
 			Assert.Equal(SA.BackColor, hr.BackColor);
 
-			// Imported again, the unit and the user copied in this session stand once.
+			// Imported again, the unit and the user copied in this session stand once, and so
+			// does the user loaded at the root.
 			Press(myTree, "btnAdtoSa");
 			Assert.Single(SA.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == "Human Resources");
 			Assert.Single(SA.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == "Ann Smith");
+			Assert.Single(SA.Nodes[0].Nodes.Find("bill_jones_example_test", false));
+			Assert.Single(Msnp.Root.GetUsers(), p => p.Name == "bill_jones_example_test");
 
 			// East stands under /Sales already, so it is skipped with its users; Bill Jones joins
 			// Sales once, however often he is imported.

@@ -906,8 +906,8 @@ namespace WizardADImport.Panels
             node.ToolTipText = user.Handle;
             node.Name = user.Name;
             // A person's Tag is the owning folder path plus "/" plus the person name, e.g.
-            // "/Sales" plus "jdoe" gives "/Sales/jdoe".
-            node.Tag = fatherNodeName + "/" + user.Name;
+            // "/Sales" plus "jdoe" gives "/Sales/jdoe", and "/" plus "jdoe" gives "/jdoe".
+            node.Tag = (fatherNodeName == "/" ? "" : fatherNodeName) + "/" + user.Name;
             node.ImageKey = (!user.Disabled) ? "user_enable" : "user_disable";
             node.SelectedImageKey = node.ImageKey;
 
