@@ -32,7 +32,7 @@ namespace SocksArmor.Plugins.Msnp
 
 				// Waits once for a pending load when the index is past the end; the access below
 				// still throws if items did not arrive.
-				if(myItems.Count < index)
+				if(myItems.Count <= index)
 					System.Threading.Thread.Sleep(500);
 
 				return myItems[index];
@@ -77,6 +77,8 @@ namespace SocksArmor.Plugins.Msnp
 			Add(relation.ContactName, "action_" + relation.Action.ToString().ToLower() +
 				"' 'direction_" + relation.Direction.ToString().ToLower() +
 				"' '" + (relation.Disabled ? "disable" : "enable"));
+
+			myItems.Add(relation);
 		}
 
 

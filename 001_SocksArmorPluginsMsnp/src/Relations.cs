@@ -147,16 +147,13 @@ namespace SocksArmor.Plugins.Msnp
 			myIndex = -1;
 		}
 
-		/// <summary>
-		/// This constructor leaves the index at its default of 0 rather than -1, so the relation
-		/// counts as placed.
-		/// </summary>
 		public MsnpRelation(string container, string contact, string[] relationObjects) : base()
 		{
 			myContainer = container;
 			myContact = contact;
 
 			myRelationObjects = new List<string>(relationObjects);
+			myIndex = -1;
 		}
 		#endregion
 

@@ -30,6 +30,7 @@ namespace SocksArmor.Tests
 
 				alice.Relations.Add(NewRelation("bob", RelationActionType.Deny));
 				alice.Relations.Add(NewRelation("alice", RelationActionType.Pass));
+				Assert.Equal(new[] { 0, 1, 2 }, alice.Relations.Select(r => r.Index));
 				msnp.Root["alice"].ToString();
 				Assert.Equal(3, alice.Relations.Count);
 				MsnpRelation added = alice.Relations[1];
