@@ -344,7 +344,7 @@ namespace ApplianceStandIn
 							return target;
 						}
 					XmlElement child = Find(words[2]);
-					if(child.Name != "node" || !IsUnder(child, target) || child == target)
+					if(child.Name != "node" || child.ParentNode != target)
 						throw new RequestError(words[2] + " is not in " + words[1]);
 					child.ParentNode.RemoveChild(child);
 					return target;

@@ -360,6 +360,11 @@ namespace SocksArmor.Tests
 			myTree.RenameNodes(SA, reply.SelectNodes("renamed/@old|renamed/@new"), server);
 			TreeNode south = Find(SA, "/Sales/South");
 			Assert.Equal(new[] { "/Sales/South", "South" }, new[] { south.Tag, south.Text });
+
+			// A renamed unit's subunits keep their own text.
+			reply = server.Request("msnp rename /Sales /Market");
+			myTree.RenameNodes(SA, reply.SelectNodes("renamed/@old|renamed/@new"), server);
+			Assert.Equal(new[] { "/Market/South", "South" }, new[] { south.Tag, south.Text });
 			Assert.Matches(@"\d\d/\d\d/\d{4} \d\d:\d\d >> Get Users from Campus Solution \(PSSA_NEW_USER_VW\) \.\.", OrganizationTreeManagement.Log);
 		}
 

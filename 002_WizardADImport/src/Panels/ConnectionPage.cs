@@ -144,7 +144,7 @@ namespace WizardADImport.Panels
 
         bool testSAConnection()
         {
-            bool isValid = true;
+            bool isValid = false;
 
             SocksArmor.RemoteServer remote = new SocksArmor.RemoteServer();
 
@@ -154,8 +154,8 @@ namespace WizardADImport.Panels
                 // not an error.
                 remote.Connect(txtSaServer.Text, Int32.Parse(txtSaPort.Text), txtSaUser.Text, txtSaPassword.Text);
 
-                // isValid starts true, so a Connect call that returns without throwing passes even
-                // when IsConnected is false.
+                // isValid starts false, so a Connect call that returns without throwing passes only
+                // when IsConnected is true.
                 if (remote.IsConnected)
                     isValid = true;
             }

@@ -262,7 +262,7 @@ namespace WizardADImport.Panels
                 // handle as their tooltip, and many checks in this class rely on that.
                 if (node.ToolTipText == "") //Update if it's a folder
                 {                    
-                    MsnpNode msnpNode = (MsnpNode)msnp.Root[newName];
+                    MsnpNode msnpNode = (MsnpNode)msnp.Root[node.Tag.ToString()];
                     node.Name = node.Name.Replace(oldName, newName);
                     // Folders show their Description, or if it is empty the last segment of the
                     // path, e.g. "/Sales/East" shows "East".
