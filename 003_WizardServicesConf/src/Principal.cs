@@ -725,9 +725,10 @@ namespace WizardServicesConf
         {
             //Define o idioma do programa
             RegistryKey TrevioUtilsKey = Registry.LocalMachine.OpenSubKey(@"Software\Fenvenex\TrevioUtils");
-            // If the key exists but has no "Lang" value, GetValue returns null and ToString
-            // throws. With no key at all, pt-BR is used.
-            String lang = TrevioUtilsKey != null ? TrevioUtilsKey.GetValue("Lang").ToString() : "";
+            // With no key at all, or no "Lang" value in it, pt-BR is used.
+            String lang = TrevioUtilsKey != null ? TrevioUtilsKey.GetValue("Lang", "").ToString() : "";
+            if (TrevioUtilsKey != null)
+                TrevioUtilsKey.Close();
             if (lang == "en-US")
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
@@ -762,6 +763,7 @@ namespace WizardServicesConf
                     DirectoryInfo DirAccDirectory;
                     // The key's default value (the empty name) holds the install folder.
                     string strAccDirectory = TrevioUtilsKey.GetValue("").ToString();
+                    TrevioUtilsKey.Close();
                     DirAccDirectory = new DirectoryInfo(strAccDirectory + @"\TrevioEvent2Mail");
 
                     if (DirAccDirectory.Exists)

@@ -57,7 +57,8 @@ namespace SocksArmor.Tests
 				return;
 			RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Fenvenex\TrevioUtils");
 			key.SetValue("", folder);
-			key.SetValue("Lang", lang);
+			if(lang != null)
+				key.SetValue("Lang", lang);
 			key.Close();
 		}
 
@@ -110,6 +111,11 @@ namespace SocksArmor.Tests
 
 			Start();
 			Assert.Equal(template, Get<TextBox>("txtEMHtmlFile").Text);
+			myForm.Dispose();
+
+			SetKey(myWork, null);
+			Start();
+			Assert.Equal("pt-BR", Thread.CurrentThread.CurrentUICulture.Name);
 		}
 
 		[Fact]
