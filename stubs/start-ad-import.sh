@@ -16,4 +16,4 @@ appliance=$!
 trap 'kill $appliance "$(cat "$work/ldap/slapd.pid")" 2>/dev/null || true' EXIT
 sleep 1
 
-mono "$root/002_WizardADImport/bin/Debug/net48/WizardADImport.exe"
+mono "$root/WizardADImport/bin/Debug/net48/WizardADImport.exe"

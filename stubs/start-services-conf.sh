@@ -30,4 +30,4 @@ export MONO_REGISTRY_PATH="$work/registry" SERVICE_TABLE="$work/services.xml" MO
 # The form saves its configuration to the path of the file's URI without "file:///", which is
 # relative: from / it is the file it was loaded from.
 cd /
-mono "$root/003_WizardServicesConf/bin/Debug/net48/WizardServicesConf.exe"
+mono "$root/WizardServicesConf/bin/Debug/net48/WizardServicesConf.exe"
