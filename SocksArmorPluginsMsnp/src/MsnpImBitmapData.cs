@@ -25,12 +25,8 @@ namespace SocksArmor.Plugins.Msnp
 			// Make sure the item we were passed is there
 			if (Node.Name != "acl")
 				throw new Exception("Not a valid imbitmap data");
-			// Pull the acl item that we were hid to request
-			string type = Node.InnerText;
 			// Parsing ignores case; an unknown name throws rather than falling back to Default.
-			MsnpImBitmapType enumItem = (MsnpImBitmapType)Enum.Parse(typeof(MsnpImBitmapType), type,
-																		true);
-			ACL = enumItem;
+			ACL = (MsnpImBitmapType)Enum.Parse(typeof(MsnpImBitmapType), Node.InnerText, true);
 		}
 
 
@@ -48,7 +44,6 @@ namespace SocksArmor.Plugins.Msnp
 
 		public override string ToString()
 		{
-			string list;
 			List<string> enumList = new List<string>();
 
 			// For an empty list, we don't send anything.
@@ -61,10 +56,7 @@ namespace SocksArmor.Plugins.Msnp
 					if ((ACL & item) == item)
 						enumList.Add(item.ToString().ToLower());
 			}
-			list = string.Join(",", enumList.ToArray());
-
-			// Return the data from the list
-			return list;
+			return string.Join(",", enumList.ToArray());
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace SocksArmor.Plugins.Msnp
 				// The doubled braces leave a literal {0} in the command, which SendServerRequest
 				// is expected to fill in; the local field only changes once the server answers, or
 				// right away when unattached.
-				SendServerRequest(String.Format("rename {{0}} description: \"{1}\"", myName, value), delegate(object sender, ServerRequestArgs e)
+				SendServerRequest(String.Format("rename {{0}} description: \"{0}\"", value), delegate(object sender, ServerRequestArgs e)
 				{
 					myDescription = value;
 				});
@@ -203,9 +203,8 @@ namespace SocksArmor.Plugins.Msnp
 		/// </summary>
 		protected virtual void AddLiteral(string literal)
 		{
-			// The doubled braces keep a {0} placeholder for the object name; myName is passed but
-			// not used by this format.
-			SendServerRequest(String.Format("add '{0}' {{0}}", literal, myName));
+			// The doubled braces keep a {0} placeholder for the object name.
+			SendServerRequest(String.Format("add '{0}' {{0}}", literal));
 		}
 
 
@@ -214,7 +213,7 @@ namespace SocksArmor.Plugins.Msnp
 		/// </summary>
 		protected virtual void DeleteLiteral(string literal)
 		{
-			SendServerRequest(String.Format("del {{0}} '{0}'", literal, myName));
+			SendServerRequest(String.Format("del {{0}} '{0}'", literal));
 		}
 
 		/// <summary>
@@ -222,7 +221,7 @@ namespace SocksArmor.Plugins.Msnp
 		/// </summary>
 		protected virtual void Add(string literal)
 		{
-			SendServerRequest(String.Format("add {0} {{0}}", literal, myName));
+			SendServerRequest(String.Format("add {0} {{0}}", literal));
 		}
 
 		/// <summary>
@@ -230,7 +229,7 @@ namespace SocksArmor.Plugins.Msnp
 		/// </summary>
 		protected virtual void Delete(string literal)
 		{		
-			SendServerRequest(String.Format("del {{0}} {0}", literal, myName));
+			SendServerRequest(String.Format("del {{0}} {0}", literal));
 		}
 
 
@@ -265,7 +264,7 @@ namespace SocksArmor.Plugins.Msnp
 				throw new InvalidOperationException("Cannot rename an unattached object.");
 			// The {0} placeholder survives formatting for SendServerRequest to fill; newName is
 			// substituted directly.
-			SendServerRequest(String.Format("rename {{0}} {1}", myName, newName));
+			SendServerRequest(String.Format("rename {{0}} {0}", newName));
 		}
 
 		/// <summary>

@@ -130,7 +130,7 @@ namespace SocksArmor.Plugins.Msnp
 				MsnpRelation relation = null;
 
 				foreach(MsnpRelation old in removeList)
-					if(old.Name == (string)node.Attributes["uid"].Value)
+					if(old.Name == node.Attributes["uid"].Value)
 					{
 						relation = old;
 						break;						
@@ -171,9 +171,7 @@ namespace SocksArmor.Plugins.Msnp
 
 		public override bool NotifyObjectRename(string oldName, string newName)
 		{
-			bool ret = false;
-
-			ret = base.NotifyObjectRename(oldName, newName);
+			bool ret = base.NotifyObjectRename(oldName, newName);
 
 			if(myContainer == oldName)
 			{
@@ -281,7 +279,7 @@ namespace SocksArmor.Plugins.Msnp
 
 		IEnumerator<MsnpRelation> IEnumerable<MsnpRelation>.GetEnumerator()
 		{
-			return (myItems.GetEnumerator() as IEnumerator<MsnpRelation>);
+			return myItems.GetEnumerator();
 		}
 
 		#endregion
@@ -290,7 +288,7 @@ namespace SocksArmor.Plugins.Msnp
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return myItems.GetEnumerator() as System.Collections.IEnumerator;
+			return myItems.GetEnumerator();
 		}
 
 		#endregion

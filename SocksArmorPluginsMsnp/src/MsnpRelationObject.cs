@@ -65,9 +65,7 @@ namespace SocksArmor.Plugins.Msnp
 
 		public override bool NotifyObjectRename(string oldName, string newName)
 		{
-			bool ret = false;
-
-			ret = base.NotifyObjectRename(oldName, newName);
+			bool ret = base.NotifyObjectRename(oldName, newName);
 
 			for(int i = 0; i < myEntries.Count; ++i)
 			{

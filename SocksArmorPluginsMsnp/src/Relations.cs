@@ -404,9 +404,7 @@ namespace SocksArmor.Plugins.Msnp
 
 		public override bool NotifyObjectRename(string oldName, string newName)
 		{
-			bool ret = false;
-
-			ret = base.NotifyObjectRename(oldName, newName);
+			bool ret = base.NotifyObjectRename(oldName, newName);
 
 			if(myContact == oldName)
 			{
