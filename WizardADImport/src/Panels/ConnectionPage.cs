@@ -102,7 +102,7 @@ namespace WizardADImport.Panels
             Cursor.Current = Cursors.Default;
 
             // Both tests must pass; a single failure keeps Next blocked.
-            isValid = testSA && testAD ? true : false;
+            isValid = testSA && testAD;
 
             MessageBox.Show("Active Directory: " + (testAD ? Resources.strSucess + " " : Resources.strFail + " ") + Environment.NewLine +
                             "SOCKSArmor: " + (testSA ? Resources.strSucess + " " : Resources.strFail + " "),

@@ -20,7 +20,7 @@ namespace WizardADImport.Panels
         private ADProvider adProvider;
         private ContextMenu cmSA;
         private AddTreeUser delAsynchronousChange;
-        private IAsyncResult asynResult;
+        private IAsyncResult asyncResult;
         private RemoteServer saServer;
         private IContainer components;
         private ImageList ilTree;
@@ -53,7 +53,7 @@ namespace WizardADImport.Panels
             Cursor.Current = Cursors.Default;
         }
 
-        private void CreateWatchs()
+        private void CreateWatches()
         {
             this.delAsynchronousChange = new AddTreeUser(this.DelAsynchronousChange);
             this.Reconnect();
@@ -135,9 +135,9 @@ namespace WizardADImport.Panels
                     // Only one reload is queued at a time: a new BeginInvoke is posted only when
                     // there is no earlier call or the earlier one has completed, so a burst of
                     // remote writes collapses into a single reload.
-                    bool isCompleted = this.asynResult != null ? this.asynResult.IsCompleted : true;
+                    bool isCompleted = this.asyncResult != null ? this.asyncResult.IsCompleted : true;
                     if (isCompleted)
-                        asynResult = this.tvSA.BeginInvoke(this.delAsynchronousChange, new object[] { this.tvSA });
+                        asyncResult = this.tvSA.BeginInvoke(this.delAsynchronousChange, new object[] { this.tvSA });
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace WizardADImport.Panels
             }
             catch (Exception e) 
             {
-                AppendLogRegister(Properties.Resources.strMsgText7 + e.Message.ToString());
+                AppendLogRegister(Properties.Resources.strMsgText7 + e.Message);
                 throw;
             }
         }
@@ -486,13 +486,13 @@ namespace WizardADImport.Panels
                     // The container of a unit is the path up to its last '/'. For a path whose
                     // only slash is the leading one, the container is the root "/". For example
                     // "/Sales" maps to "/", and "/Sales/East" maps to "/Sales".
-                    MsnpNode brother = (MsnpNode)msnp.Root[msnpNode.Name.LastIndexOf('/') == 0 ? "/"
+                    MsnpNode container = (MsnpNode)msnp.Root[msnpNode.Name.LastIndexOf('/') == 0 ? "/"
                                                                 : msnpNode.Name.Substring(0, msnpNode.Name.LastIndexOf('/'))];
                     // Tree nodes are only colored Removed here. The timer tick removes them later,
                     // so the operator sees what was deleted.
                     node.BackColor = this.Removed;
-                    brother.Remove(msnpNode);
-                    AppendLogRegister(string.Format(Properties.Resources.strMsgLog8, msnpNode.Name, brother.Name));
+                    container.Remove(msnpNode);
+                    AppendLogRegister(string.Format(Properties.Resources.strMsgLog8, msnpNode.Name, container.Name));
                 }
                 else     //Excluindo um usuario
                 {
@@ -838,10 +838,8 @@ namespace WizardADImport.Panels
         {
             try
             {
-                Point p = new Point();
                 Rectangle r = tv.SelectedNode.Bounds;
-                p = new Point(r.Left, tv.SelectedNode.Bounds.Bottom);
-                menu.Show(tv, p);
+                menu.Show(tv, new Point(r.Left, r.Bottom));
             }
             catch
             {
@@ -854,12 +852,11 @@ namespace WizardADImport.Panels
             TreeNode targetNode = null;
             try
             {
-                Point screenPoint = new Point(mouseX, mouseY);
-                tv.PointToClient(screenPoint);
-                targetNode = tv.GetNodeAt(screenPoint);
+                Point point = new Point(mouseX, mouseY);
+                targetNode = tv.GetNodeAt(point);
                 tv.SelectedNode = targetNode;
                 if (targetNode == null) return;
-                if (!targetNode.Bounds.Contains(screenPoint)) return;
+                if (!targetNode.Bounds.Contains(point)) return;
             }
             catch 
             {
@@ -976,7 +973,7 @@ namespace WizardADImport.Panels
                     msnpPerson.Friendly = treeNodePerson.Text;
                     msnpPerson.Description = "Importado pelo Wizard Ad Import";
                     // A new person is disabled only when its node shows the user_disable image.
-                    msnpPerson.Disabled = treeNodePerson.ImageKey != "user_disable" ? false : true;
+                    msnpPerson.Disabled = treeNodePerson.ImageKey == "user_disable";
                     msnp.Objects.Add(msnpPerson);
                     AppendLogRegister(string.Format(Properties.Resources.strMsgLog11, msnpPerson.Name));
                 }
@@ -1017,32 +1014,32 @@ namespace WizardADImport.Panels
             {
                 if (drop.ToolTipText == "") //Se for uma OU/Diretorio
                 {
-                    MsnpNode msnpNodeFather = null;
+                    MsnpNode msnpFolder = null;
                     if (isNew)  //Se eh novo
                     {
                         //Cria e adiciona um novo diretorio
-                        msnpNodeFather = new MsnpNode((msnpNode.Name == "/" ? msnpNode.Name : msnpNode.Name + "/") + drop.Name);
-                        msnpNodeFather.Description = drop.Text;
-                        msnpNode.Add(msnpNodeFather);
+                        msnpFolder = new MsnpNode((msnpNode.Name == "/" ? msnpNode.Name : msnpNode.Name + "/") + drop.Name);
+                        msnpFolder.Description = drop.Text;
+                        msnpNode.Add(msnpFolder);
                         drop.Tag = (msnpNode.Name == "/" ? msnpNode.Name : msnpNode.Name + "/") + drop.Name;
                         AppendLogRegister(
-                            string.Format(Properties.Resources.strMsgLog12, msnpNodeFather.Name, msnpNode.Name));
+                            string.Format(Properties.Resources.strMsgLog12, msnpFolder.Name, msnpNode.Name));
                     }
                     else                    //Se nao, move para o destino marcado
                     {
                         MsnpNode msnpFather = (MsnpNode)msnp.Root[drop.Parent.Tag.ToString()];
-                        msnpNodeFather = (MsnpNode)msnp.Root[drop.Tag.ToString()];
+                        msnpFolder = (MsnpNode)msnp.Root[drop.Tag.ToString()];
                         drop.Tag = (msnpNode.Name == "/" ? msnpNode.Name : msnpNode.Name + "/") + 
                                                 drop.Name.Substring(drop.Name.LastIndexOf('/') + 1);
                         // When the old and new containers are the same, nothing is re-added, and
                         // the folder is looked up again by its rewritten Tag.
                         if (msnpFather != msnpNode)
-                            msnpNode.Add(msnpNodeFather);
+                            msnpNode.Add(msnpFolder);
                         else
-                            msnpNodeFather = (MsnpNode)msnp.Root[drop.Tag.ToString()];
+                            msnpFolder = (MsnpNode)msnp.Root[drop.Tag.ToString()];
                         AppendLogRegister(
                             string.Format(Properties.Resources.strMsgLog13, 
-                            msnpNodeFather.Name.Substring(msnpNodeFather.Name.LastIndexOf('/') + 1),
+                            msnpFolder.Name.Substring(msnpFolder.Name.LastIndexOf('/') + 1),
                             msnpFather.Name, msnpNode.Name));
                     }
                     // On a move, recursion passes the moved folder as the container for its
@@ -1050,7 +1047,7 @@ namespace WizardADImport.Panels
                     // are handled there.
                     if (isRecursive) //Se for uma operacao recursiva (OU's ou diretorios)
                         foreach (TreeNode node in drop.Nodes)
-                            this.UpdateSAStructure(node, isNew, isRecursive, msnpNodeFather, msnp);
+                            this.UpdateSAStructure(node, isNew, isRecursive, msnpFolder, msnp);
                 }
                 else                    //Se for usuario
                 {
@@ -1105,7 +1102,7 @@ namespace WizardADImport.Panels
                 this.saServer.Connect(ConnectionPage.SaServer, int.Parse(ConnectionPage.SaPort), ConnectionPage.SaUser, ConnectionPage.SaPassword);
                 // Watches are registered before the trees are loaded, so remote edits made during
                 // loading still trigger a reload.
-                this.CreateWatchs();
+                this.CreateWatches();
                 this.LoadADTree();
                 this.LoadSATree();
                 Cursor.Current = Cursors.Default;
