@@ -1161,7 +1161,7 @@ namespace WizardServicesConf
             finally
             {
                 Cursor.Current = Cursors.Default;
-                tsslMsgStatus.Text = ""; ;
+                tsslMsgStatus.Text = "";
                 tspbStatus.Visible = false;
                 ssStatus.Refresh();
                 this.btnStoptEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Stopped);
@@ -1196,10 +1196,8 @@ namespace WizardServicesConf
         /// <returns></returns>
         private bool isValidEmail(string email)
         {
-            bool isValid;
             Regex validEmail = new Regex(@"^[a-zA-Z][\w\.-]*[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$");
-            isValid = validEmail.IsMatch(email);
-            return isValid;
+            return validEmail.IsMatch(email);
         }
 
         /// <summary>
