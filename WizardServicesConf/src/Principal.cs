@@ -1119,9 +1119,13 @@ namespace WizardServicesConf
                 ssStatus.Refresh();
 
                 // The buttons follow whatever state the service is in after the wait, which may
-                // still be pending when the 30-second wait times out.
-                this.btnStoptEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Stopped);
-                this.btnStartEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Running);
+                // still be pending when the 30-second wait times out. With no service installed
+                // they stay as they are.
+                if (this.trevioEventToMailService != null)
+                {
+                    this.btnStoptEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Stopped);
+                    this.btnStartEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Running);
+                }
             }
         }
 
@@ -1164,8 +1168,11 @@ namespace WizardServicesConf
                 tsslMsgStatus.Text = "";
                 tspbStatus.Visible = false;
                 ssStatus.Refresh();
-                this.btnStoptEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Stopped);
-                this.btnStartEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Running);
+                if (this.trevioEventToMailService != null)
+                {
+                    this.btnStoptEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Stopped);
+                    this.btnStartEventToMail.Enabled = !(this.trevioEventToMailService.Status == ServiceControllerStatus.Running);
+                }
             }
         }
 
