@@ -355,6 +355,13 @@ namespace SocksArmor.Tests
 			Assert.Equal(new[] { "alice", "bob", "/Sales/North" }, Find(SA, "/Sales").Nodes.Cast<TreeNode>().Select(n => n.Name));
 			Assert.Equal(new[] { Color(myTree, "Removed"), Color(myTree, "Added"), Color(myTree, "Added") },
 				Find(SA, "/Sales").Nodes.Cast<TreeNode>().Select(n => n.BackColor));
+			// The same change again finds the units it already shows; a unit added at the root is read there.
+			myTree.AddTreeNode(SA, "Sales", "/Sales", payload.DocumentElement.SelectNodes("user"), payload.DocumentElement.SelectNodes("node"), server);
+			Assert.Equal(3, Find(SA, "/Sales").Nodes.Count);
+			((MsnpNode)msnp.Root["/"]).Add(new MsnpNode("/Support"));
+			payload.LoadXml(server.Request("msnp serialize /").InnerXml);
+			myTree.AddTreeNode(SA, "", "/", payload.DocumentElement.SelectNodes("user"), payload.DocumentElement.SelectNodes("node"), server);
+			Assert.Equal(new[] { "/Sales", "/Support" }, SA.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Name));
 
 			XmlElement reply = server.Request("msnp rename /Sales/North /Sales/South");
 			myTree.RenameNodes(SA, reply.SelectNodes("renamed/@old|renamed/@new"), server);
@@ -365,6 +372,12 @@ namespace SocksArmor.Tests
 			reply = server.Request("msnp rename /Sales /Market");
 			myTree.RenameNodes(SA, reply.SelectNodes("renamed/@old|renamed/@new"), server);
 			Assert.Equal(new[] { "/Market/South", "South" }, new[] { south.Tag, south.Text });
+
+			// A renamed person is found under its new name, not created again under the old one.
+			reply = server.Request("msnp rename bob robert");
+			myTree.RenameNodes(SA, reply.SelectNodes("renamed/@old|renamed/@new"), server);
+			Assert.Equal("/Market/robert", Find(SA, "robert").Tag);
+			Assert.DoesNotContain(msnp.Objects.PersonObjects, p => p.Name == "bob");
 			Assert.Matches(@"\d\d/\d\d/\d{4} \d\d:\d\d >> Get Users from Campus Solution \(PSSA_NEW_USER_VW\) \.\.", OrganizationTreeManagement.Log);
 		}
 

@@ -200,7 +200,10 @@ namespace WizardADImport.Panels
                     }
                     foreach (XmlNode node in nodes)
                     {
-                        TreeNode child = this.GetTargetNode(parent, node.Attributes["identifier"].Value, false);
+                        // A unit loaded from the appliance is named by its path, one copied from
+                        // the directory by its own name: either way an existing child is found.
+                        string unitPath = (parent.Tag.ToString() == "/" ? "" : parent.Tag.ToString()) + "/" + node.Attributes["identifier"].Value;
+                        TreeNode child = this.GetTargetNode(parent, unitPath, false) ?? this.GetTargetNode(parent, node.Attributes["identifier"].Value, false);
                         if (child != null)
                         {
                             if (child.BackColor != this.Added)
@@ -212,7 +215,7 @@ namespace WizardADImport.Panels
                                 this.Reconnect();
                             MsnpPlugin msnp = server.Plugins["msnp"].Interface as MsnpPlugin;
                             TreeNode newNode = this.GetNewMsnpNodeTreeNode(
-                                            (MsnpNode)msnp.Root[parent.Tag.ToString() + "/" + node.Attributes["identifier"].Value], msnp);
+                                            (MsnpNode)msnp.Root[unitPath], msnp);
                             this.ChangeNodeColor(newNode, this.Added, true);
                             parent.Nodes.Add(newNode);
                             AppendLogRegister(
@@ -273,6 +276,8 @@ namespace WizardADImport.Panels
                 }
                 else
                 {
+                    // A renamed person is looked up by its new name, so it is not created again.
+                    node.Name = node.Name.Replace(oldName, newName);
                     MsnpPerson msnpPerson = this.GetPersonInstance(node, msnp);                    
                     node.Text = msnpPerson.Friendly;
                     node.ToolTipText = msnpPerson.Handle;
