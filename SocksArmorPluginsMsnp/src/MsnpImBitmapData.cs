@@ -10,23 +10,23 @@ namespace SocksArmor.Plugins.Msnp
 {
 	public class MsnpImBitmapData : IRelationObjectData
 	{
-		private MsnpImBitmapType DataACL;
+		private MsnpImBitmapType myAcl;
 
 		public MsnpImBitmapData() : this(null) { }
-		public MsnpImBitmapData(XmlElement Node)
+		public MsnpImBitmapData(XmlElement node)
 		{
 			// Default is the empty bitmap, used when no node is given.
 			ACL = MsnpImBitmapType.Default;
 
 			// If we were passed a null item, just return with an empty bitmap
-			if (Node == null)
+			if (node == null)
 				return;
 
-			// Make sure the item we were passed is there
-			if (Node.Name != "acl")
+			// Make sure the item we were passed is an acl element
+			if (node.Name != "acl")
 				throw new Exception("Not a valid imbitmap data");
 			// Parsing ignores case; an unknown name throws rather than falling back to Default.
-			ACL = (MsnpImBitmapType)Enum.Parse(typeof(MsnpImBitmapType), Node.InnerText, true);
+			ACL = (MsnpImBitmapType)Enum.Parse(typeof(MsnpImBitmapType), node.InnerText, true);
 		}
 
 
@@ -34,11 +34,11 @@ namespace SocksArmor.Plugins.Msnp
 		{
 			get
 			{
-				return DataACL;
+				return myAcl;
 			}
 			set
 			{
-				DataACL = value;
+				myAcl = value;
 			}
 		}
 

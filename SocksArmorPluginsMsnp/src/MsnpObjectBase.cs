@@ -209,7 +209,7 @@ namespace SocksArmor.Plugins.Msnp
 
 
 		/// <summary>
-		/// Removes the the specified literal from this object.
+		/// Removes the specified literal from this object.
 		/// </summary>
 		protected virtual void DeleteLiteral(string literal)
 		{
@@ -217,7 +217,7 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		/// <summary>
-		/// Adds the the specified literal to this object.
+		/// Adds the specified literal to this object.
 		/// </summary>
 		protected virtual void Add(string literal)
 		{
@@ -225,7 +225,7 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		/// <summary>
-		/// Removes the the specified literal from this object.
+		/// Removes the specified literal from this object.
 		/// </summary>
 		protected virtual void Delete(string literal)
 		{		

@@ -305,7 +305,7 @@ namespace SocksArmor.Plugins.Msnp
 
 
 		/// <summary>
-		/// Removes the the specified literal from this object.
+		/// Removes the specified literal from this object.
 		/// </summary>
 		protected override void DeleteLiteral(string literal)
 		{
@@ -313,7 +313,7 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		/// <summary>
-		/// Adds the the specified literal to this object.
+		/// Adds the specified literal to this object.
 		/// </summary>
 		protected override void Add(string literal)
 		{
@@ -321,7 +321,7 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		/// <summary>
-		/// Removes the the specified literal from this object.
+		/// Removes the specified literal from this object.
 		/// </summary>
 		protected override void Delete(string literal)
 		{		

@@ -495,7 +495,7 @@ namespace SocksArmor.Plugins.Msnp
 
 
 		/// <summary>
-		/// Removes the the specified literal from this object.
+		/// Removes the specified literal from this object.
 		/// </summary>
 		protected override void DeleteLiteral(string literal)
 		{
@@ -503,7 +503,7 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		/// <summary>
-		/// Adds the the specified literal to this object.
+		/// Adds the specified literal to this object.
 		/// </summary>
 		protected override void Add(string literal)
 		{
@@ -511,7 +511,7 @@ namespace SocksArmor.Plugins.Msnp
 		}
 
 		/// <summary>
-		/// Removes the the specified literal from this object.
+		/// Removes the specified literal from this object.
 		/// </summary>
 		protected override void Delete(string literal)
 		{		
