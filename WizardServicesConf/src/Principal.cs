@@ -724,11 +724,11 @@ namespace WizardServicesConf
         public Principal()
         {
             //Define o idioma do programa
-            RegistryKey TrevioUtilsKey = Registry.LocalMachine.OpenSubKey(@"Software\Fenvenex\TrevioUtils");
+            RegistryKey trevioUtilsKey = Registry.LocalMachine.OpenSubKey(@"Software\Fenvenex\TrevioUtils");
             // With no key at all, or no "Lang" value in it, pt-BR is used.
-            String lang = TrevioUtilsKey != null ? TrevioUtilsKey.GetValue("Lang", "").ToString() : "";
-            if (TrevioUtilsKey != null)
-                TrevioUtilsKey.Close();
+            String lang = trevioUtilsKey != null ? trevioUtilsKey.GetValue("Lang", "").ToString() : "";
+            if (trevioUtilsKey != null)
+                trevioUtilsKey.Close();
             if (lang == "en-US")
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
@@ -755,15 +755,15 @@ namespace WizardServicesConf
                 this.lblMsg.Text = Resources.strMsgCaption10;
                 Cursor.Current = Cursors.WaitCursor;
 
-                RegistryKey TrevioUtilsKey = Registry.LocalMachine.OpenSubKey(@"Software\Fenvenex\TrevioUtils");
+                RegistryKey trevioUtilsKey = Registry.LocalMachine.OpenSubKey(@"Software\Fenvenex\TrevioUtils");
 
-                if (TrevioUtilsKey != null)
+                if (trevioUtilsKey != null)
                 {
                     trevioEventToMailConfig = new XmlDocument();
                     DirectoryInfo DirAccDirectory;
                     // The key's default value (the empty name) holds the install folder.
-                    string strAccDirectory = TrevioUtilsKey.GetValue("").ToString();
-                    TrevioUtilsKey.Close();
+                    string strAccDirectory = trevioUtilsKey.GetValue("").ToString();
+                    trevioUtilsKey.Close();
                     DirAccDirectory = new DirectoryInfo(strAccDirectory + @"\TrevioEvent2Mail");
 
                     if (DirAccDirectory.Exists)
@@ -991,48 +991,48 @@ namespace WizardServicesConf
 
                 StringBuilder mailTo = new StringBuilder();
                 //MSNP
-                MsnpPlugin MsnpPlugin = saServer.Plugins["msnp"].Interface as MsnpPlugin;
-                MsnpPlugin.Variables.BeginTransaction();
+                MsnpPlugin msnp = saServer.Plugins["msnp"].Interface as MsnpPlugin;
+                msnp.Variables.BeginTransaction();
 
                 //SMTP
-                MsnpPlugin.Variables.SetValue<string>("utils-smtp-server", this.txtEMSmtpServer.Text);
-                MsnpPlugin.Variables.SetValue<string>("utils-smtp-port", this.txtEMSmtpPort.Text);
+                msnp.Variables.SetValue<string>("utils-smtp-server", this.txtEMSmtpServer.Text);
+                msnp.Variables.SetValue<string>("utils-smtp-port", this.txtEMSmtpPort.Text);
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
                 //ADVANCED
-                MsnpPlugin.Variables.SetValue<string>("utils-mail-html", this.rbEMPlainText.Checked ? "0" : "1");
-                MsnpPlugin.Variables.SetValue<string>("utils-mail-from", this.txtEMSender.Text);
+                msnp.Variables.SetValue<string>("utils-mail-html", this.rbEMPlainText.Checked ? "0" : "1");
+                msnp.Variables.SetValue<string>("utils-mail-from", this.txtEMSender.Text);
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
                 //EVENTOS
-                MsnpPlugin.Variables.SetValue<string>("utils-mail-subject", @"""" + this.txtEMSubject.Text + @"""");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-block", this.cbEMBlockEvent.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-alert", this.cbEMAlertEvent.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-mail-subject", @"""" + this.txtEMSubject.Text + @"""");
+                msnp.Variables.SetValue<string>("utils-notify-event-block", this.cbEMBlockEvent.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-alert", this.cbEMAlertEvent.Checked ? "1" : "0");
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-file-transfer", this.cbEMFileTransfer.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-withe-board", this.cbEMWitheBoard.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-file-transfer", this.cbEMFileTransfer.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-withe-board", this.cbEMWitheBoard.Checked ? "1" : "0");
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-remote-desktop", this.cbEMRemoteDesktop.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-app-sharing", this.cbEMAppSharing.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-voice", this.cbEMVoice.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-remote-desktop", this.cbEMRemoteDesktop.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-app-sharing", this.cbEMAppSharing.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-voice", this.cbEMVoice.Checked ? "1" : "0");
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-foto-show", this.cbEMFotoShow.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-datacast-nudge", this.cbEMDatacastNudge.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-datacast-wink", this.cbEMDatacastWink.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-foto-show", this.cbEMFotoShow.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-datacast-nudge", this.cbEMDatacastNudge.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-datacast-wink", this.cbEMDatacastWink.Checked ? "1" : "0");
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-folder-sharing", this.cbEMFolderSharing.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-netmeeting", this.cbEMNetmeeting.Checked ? "1" : "0");
-                MsnpPlugin.Variables.SetValue<string>("utils-notify-event-webcam", this.cbEMWebCam.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-folder-sharing", this.cbEMFolderSharing.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-netmeeting", this.cbEMNetmeeting.Checked ? "1" : "0");
+                msnp.Variables.SetValue<string>("utils-notify-event-webcam", this.cbEMWebCam.Checked ? "1" : "0");
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
@@ -1042,11 +1042,11 @@ namespace WizardServicesConf
                 {
                     mailTo.Append(mail + ";");
                 }
-                MsnpPlugin.Variables.SetValue<string>("utils-mail-to", mailTo.ToString().TrimEnd(';'));
+                msnp.Variables.SetValue<string>("utils-mail-to", mailTo.ToString().TrimEnd(';'));
 
                 // The plugin transaction is committed first and then the blackboard, so every
                 // variable goes out together. If anything above throws, neither commit runs.
-                MsnpPlugin.Variables.CommitTransaction();
+                msnp.Variables.CommitTransaction();
                 saServer.Blackboard.Commit();
 
                 tspbStatus.Increment(10);
@@ -1251,53 +1251,53 @@ namespace WizardServicesConf
                 ssStatus.Refresh();
                 saServer.Connect(this.txtEMServer.Text, int.Parse(this.txtEMPort.Text), this.txtEMUser.Text, this.txtEMPassword.Text);
 
-                MsnpPlugin MsnpPlugin = saServer.Plugins["msnp"].Interface as MsnpPlugin;
+                MsnpPlugin msnp = saServer.Plugins["msnp"].Interface as MsnpPlugin;
                 tsslMsgStatus.Text = Resources.strMsgStatus2;
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
                 //SMTP
-                this.txtEMSmtpServer.Text = MsnpPlugin.Variables.GetValue<string>("utils-smtp-server");
-                this.txtEMSmtpPort.Text = MsnpPlugin.Variables.GetValue<string>("utils-smtp-port");
+                this.txtEMSmtpServer.Text = msnp.Variables.GetValue<string>("utils-smtp-server");
+                this.txtEMSmtpPort.Text = msnp.Variables.GetValue<string>("utils-smtp-port");
 
                 //ADVANCED
-                this.rbEMHtml.Checked = MsnpPlugin.Variables.GetValue<string>("utils-mail-html") != "0";
-                this.rbEMPlainText.Checked = MsnpPlugin.Variables.GetValue<string>("utils-mail-html") == "0";
+                this.rbEMHtml.Checked = msnp.Variables.GetValue<string>("utils-mail-html") != "0";
+                this.rbEMPlainText.Checked = msnp.Variables.GetValue<string>("utils-mail-html") == "0";
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                this.txtEMSender.Text = MsnpPlugin.Variables.GetValue<string>("utils-mail-from");
-                this.txtEMSubject.Text = MsnpPlugin.Variables.GetValue<string>("utils-mail-subject");
+                this.txtEMSender.Text = msnp.Variables.GetValue<string>("utils-mail-from");
+                this.txtEMSubject.Text = msnp.Variables.GetValue<string>("utils-mail-subject");
                 this.txtEMSubject.Text = this.txtEMSubject.Text.Replace(@"""", "");
 
                 //EVENTOS
-                this.cbEMBlockEvent.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-block") == "1";
-                this.cbEMAlertEvent.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-alert") == "1";
+                this.cbEMBlockEvent.Checked = msnp.Variables.GetValue<string>("utils-notify-event-block") == "1";
+                this.cbEMAlertEvent.Checked = msnp.Variables.GetValue<string>("utils-notify-event-alert") == "1";
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                this.cbEMFileTransfer.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-file-transfer") == "1";
-                this.cbEMWitheBoard.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-withe-board") == "1";
-                this.cbEMRemoteDesktop.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-remote-desktop") == "1";
-                this.cbEMAppSharing.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-app-sharing") == "1";
+                this.cbEMFileTransfer.Checked = msnp.Variables.GetValue<string>("utils-notify-event-file-transfer") == "1";
+                this.cbEMWitheBoard.Checked = msnp.Variables.GetValue<string>("utils-notify-event-withe-board") == "1";
+                this.cbEMRemoteDesktop.Checked = msnp.Variables.GetValue<string>("utils-notify-event-remote-desktop") == "1";
+                this.cbEMAppSharing.Checked = msnp.Variables.GetValue<string>("utils-notify-event-app-sharing") == "1";
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                this.cbEMVoice.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-voice") == "1";
-                this.cbEMFotoShow.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-foto-show") == "1";
-                this.cbEMDatacastNudge.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-datacast-nudge") == "1";
-                this.cbEMDatacastWink.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-datacast-wink") == "1";
+                this.cbEMVoice.Checked = msnp.Variables.GetValue<string>("utils-notify-event-voice") == "1";
+                this.cbEMFotoShow.Checked = msnp.Variables.GetValue<string>("utils-notify-event-foto-show") == "1";
+                this.cbEMDatacastNudge.Checked = msnp.Variables.GetValue<string>("utils-notify-event-datacast-nudge") == "1";
+                this.cbEMDatacastWink.Checked = msnp.Variables.GetValue<string>("utils-notify-event-datacast-wink") == "1";
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
-                this.cbEMFolderSharing.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-folder-sharing") == "1";
-                this.cbEMNetmeeting.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-netmeeting") == "1";
-                this.cbEMWebCam.Checked = MsnpPlugin.Variables.GetValue<string>("utils-notify-event-webcam") == "1";
+                this.cbEMFolderSharing.Checked = msnp.Variables.GetValue<string>("utils-notify-event-folder-sharing") == "1";
+                this.cbEMNetmeeting.Checked = msnp.Variables.GetValue<string>("utils-notify-event-netmeeting") == "1";
+                this.cbEMWebCam.Checked = msnp.Variables.GetValue<string>("utils-notify-event-webcam") == "1";
                 tspbStatus.Increment(10);
                 ssStatus.Refresh();
 
                 this.lbEMRecipients.Items.Clear();
-                string mailTo = MsnpPlugin.Variables.GetValue<string>("utils-mail-to");
+                string mailTo = msnp.Variables.GetValue<string>("utils-mail-to");
                 if (!String.IsNullOrEmpty(mailTo))
                 {
                     // This splits on ';', the same separator SetEventToMailConfig writes. Empty
@@ -1318,9 +1318,9 @@ namespace WizardServicesConf
 
                 // If all three variables are unset, the appliance counts as never configured, and
                 // a different status text is shown.
-                if ((MsnpPlugin.Variables.GetValue<string>("utils-smtp-server") == null) &&
-                    (MsnpPlugin.Variables.GetValue<string>("utils-mail-html") == null) &&
-                    (MsnpPlugin.Variables.GetValue<string>("utils-mail-subject") == null))
+                if ((msnp.Variables.GetValue<string>("utils-smtp-server") == null) &&
+                    (msnp.Variables.GetValue<string>("utils-mail-html") == null) &&
+                    (msnp.Variables.GetValue<string>("utils-mail-subject") == null))
                 {
                     this.lblMsg.Text = Resources.strMsgConnection2;
                 }
