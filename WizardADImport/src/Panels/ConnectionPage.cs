@@ -44,7 +44,7 @@ namespace WizardADImport.Panels
 
         #endregion
 
-        #region Pulic Attrib
+        #region Public Attrib
 
         public static string AdServer
         {
@@ -236,7 +236,7 @@ namespace WizardADImport.Panels
 
         #endregion
 
-        #region Controler Methods
+        #region Controller Methods
 
         /// <summary>
         /// Only warns when the test has not passed.

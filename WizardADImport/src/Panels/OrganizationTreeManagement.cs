@@ -380,7 +380,7 @@ namespace WizardADImport.Panels
                 TreeNode subNode;
                 foreach (DirectoryEntry subEntry in adNode.Children)
                 {
-                    switch (subEntry.SchemaClassName.ToString())
+                    switch (subEntry.SchemaClassName)
                     {
                         case "organizationalUnit":
                             subNode = new TreeNode(subEntry.Properties["name"].Value.ToString());
